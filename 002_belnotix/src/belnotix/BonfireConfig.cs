@@ -1,0 +1,11 @@
+namespace belnotix
+{
+    using UnityEngine;
+
+    /// <summary>
+    /// 篝火配置类
+    /// </summary>
+    public class BonfireConfig : ConfigBehaviour
+    {
+    }
+}
