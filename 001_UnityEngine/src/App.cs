@@ -3,7 +3,6 @@ using System.IO;
 
 using UInput = UnityEngine.Input;
 using System;
-using fastJSON;
 using DORDADEX.Framework;
 
 /// <summary>

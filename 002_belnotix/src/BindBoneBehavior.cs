@@ -37,5 +37,13 @@ public class BindBoneBehavior : MonoBehaviour
     {
         _follow = FollowObj;
         _info_list.Clear();
+        // Each transform under this object follows the transform of the same name under FollowObj.
+        var src_list = FollowObj.GetComponentsInChildren<Transform>(true);
+        foreach (var dst in GetComponentsInChildren<Transform>(true))
+        {
+            var src = System.Array.Find(src_list, t => t.name == dst.name);
+            if (src != null)
+                _info_list.Add(new BindInfo { src = src, dst = dst });
+        }
     }
 }
