@@ -914,6 +914,7 @@ public class GameLoaderControl
             {
                 sb.AppendFormat("{0}={1}, ", e.Key, e.Value);
             }
+            Log.Logcat(sb.ToString());
         }
     }
 }

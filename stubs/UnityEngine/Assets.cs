@@ -96,7 +96,7 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
 
     public class RenderTexture : Texture
     {
@@ -251,7 +251,7 @@ namespace UnityEngine
     }
 
     public class Collider : Component { }
-    public class Collision { public Collider collider; }
+    public class Collision { }
     public class AudioClip : Object { }
     public class Font : Object { }
 

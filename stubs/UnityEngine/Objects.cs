@@ -56,15 +56,8 @@ namespace UnityEngine
         }
         public static void DontDestroyOnLoad(Object target) { }
 
-        /// <summary>Clones a GameObject tree into the scene; other objects are copied field by field.</summary>
-        public static Object Instantiate(Object original)
-        {
-            if (original is GameObject go) return GameObject.Clone(go, null);
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-            CopyFields(original, copy, typeof(Object));
-            return copy;
-        }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+        /// <summary>Clones a GameObject tree, a prefab say, into the scene.</summary>
+        public static Object Instantiate(Object original) { return GameObject.Clone((GameObject)original, null); }
 
         internal static void CopyFields(object src, object dst, Type stop)
         {
@@ -90,7 +83,6 @@ namespace UnityEngine
             }
             return list.ToArray();
         }
-        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
     }
 
     public class ScriptableObject : Object
@@ -194,7 +186,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
         public Component GetComponentInParent(Type type)
         {
             for (var t = transform; t != null; t = t.parent)
@@ -355,8 +346,6 @@ namespace UnityEngine
         }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return PlayerLoop.StartCoroutine(this, routine); }
-        public void StopAllCoroutines() { PlayerLoop.coroutines.RemoveAll(c => c.owner == this); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     /// <summary>A running coroutine; yielding it waits until it ends.</summary>

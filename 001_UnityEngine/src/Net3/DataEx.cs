@@ -120,7 +120,7 @@ public class BinaryWriterEx : BinaryWriter{
         }
         /// <summary>
         /// Example: 5 writes one byte 0x85; -1 becomes ~(-1)=0 and writes 0xC0. A 7-bit group is
-        /// written until the rest fits in 6 bits.
+        /// written until the rest fits in 6 bits, or the eighth byte, always the last, is reached.
         /// </summary>
         public void Write7BitInt64(Int64 num)
         {
@@ -136,7 +136,7 @@ public class BinaryWriterEx : BinaryWriter{
             while(!bOver)
             {
                 pos ++;
-                if((num & ~0x3F)==0)
+                if((num & ~0x3F)==0 || pos==8)
                 {
                     b = (byte)num;
                     bOver = true;

@@ -46,7 +46,15 @@ namespace mygui2
             _view_path = view_path;
         }
 
-        public bool IsShow { get; private set; }
+        bool _is_show;
+
+        /// <summary>
+        /// Shown and its view still there.
+        /// </summary>
+        public bool IsShow
+        {
+            get { return _is_show && _go != null; }
+        }
 
         public bool Visible
         {
@@ -67,14 +75,15 @@ namespace mygui2
                 OnInit();
             }
             _go.SetActive(true);
-            IsShow = true;
-            UIChain.shown.Add(this);
+            _is_show = true;
+            if (!UIChain.shown.Contains(this))
+                UIChain.shown.Add(this);
             OnShow();
         }
 
         public void Hide()
         {
-            IsShow = false;
+            _is_show = false;
             UIChain.shown.Remove(this);
             if (_go == null)
                 return;
@@ -103,7 +112,7 @@ namespace mygui2
         {
             foreach (var panel in UIChain.shown)
             {
-                if (panel._show_mode == ShowMode.Modal && panel._depth > _depth)
+                if (panel.IsShow && panel._show_mode == ShowMode.Modal && panel._depth > _depth)
                     return;
             }
             OnClick(id);
