@@ -687,11 +687,12 @@ public class GameLoaderControl
                     }
 
                     bytes = www.Bytes;
+                    var dat_bytes = bytes;
                     www.Dispose();
                     on_init_ok = delegate()
                     {
-                        ZipUtils.DecompressFast(bytes);
-                        File.WriteAllBytes(local_dat_fname, bytes);
+                        ZipUtils.DecompressFast(dat_bytes);
+                        File.WriteAllBytes(local_dat_fname, dat_bytes);
                         local_version_info.SetDllVer(remote_version_num);
                     };
                 }
@@ -726,6 +727,7 @@ public class GameLoaderControl
             catch (Exception e)
             {
                 SetErrorMsg(null, StartGetPlatformInfo, e.Message);
+                yield break;
             }
 
             if (base_type == null)

@@ -116,12 +116,10 @@ public class DataFile
 public static class ZipUtils
 {
     /// <summary>
-    /// Undoes the gzip layer; data without the gzip header is returned as it is.
+    /// Undoes the gzip layer.
     /// </summary>
     public static byte[] DecompressFast(byte[] bytes)
     {
-        if (bytes.Length < 2 || bytes[0] != 0x1f || bytes[1] != 0x8b)
-            return bytes;
         return Unpack(new GZipStream(new MemoryStream(bytes), CompressionMode.Decompress));
     }
 

@@ -164,9 +164,7 @@ public class LauncherRulesTests
 		MemoryStream z = new MemoryStream(), g = new MemoryStream();
 		using (var s = new ZLibStream(z, CompressionLevel.Optimal, true)) s.Write(data);
 		using (var s = new GZipStream(g, CompressionLevel.Optimal, true)) s.Write(z.ToArray());
-		Assert.Equal(z.ToArray(), ZipUtils.DecompressFast(g.ToArray()));
-		Assert.Equal(data, ZipUtils.Decompress(ZipUtils.DecompressFast(ZipUtils.DecompressFast(g.ToArray()))));
-		Assert.Equal(new byte[] { 0x1f }, ZipUtils.DecompressFast(new byte[] { 0x1f }));
+		Assert.Equal(data, ZipUtils.Decompress(ZipUtils.DecompressFast(g.ToArray())));
 	}
 
 	[Fact]
