@@ -1,33 +1,28 @@
-using System.Collections.Generic;
-using System.IO;
-
 /// <summary>
 /// 喜好设置, 保存在 key=value 文件中.
 /// </summary>
 public static class MyPlayerPrefs
 {
-    static string _pathname;
-    static Dictionary<string, string> _dict = new Dictionary<string, string>();
+    static LocalIniFile _file;
     static bool _changed;
 
     public static void Load(string pathname)
     {
-        _pathname = pathname;
-        _dict = File.Exists(pathname) ? TextParser.ParseIni(File.ReadAllText(pathname)) : new Dictionary<string, string>();
+        _file = new LocalIniFile();
+        _file.Load(pathname);
         _changed = false;
     }
 
     public static string GetString(string key, string def)
     {
-        return StringDictUtils.GetString(_dict, key, def);
+        return _file.GetValue(key) ?? def;
     }
 
     public static void SetString(string key, string value)
     {
-        string old;
-        if (_dict.TryGetValue(key, out old) && old == value)
+        if (_file.GetValue(key) == value)
             return;
-        _dict[key] = value;
+        _file.SetValue(key, value, false);
         _changed = true;
     }
 
@@ -36,9 +31,9 @@ public static class MyPlayerPrefs
     /// </summary>
     public static void Save()
     {
-        if (!_changed || _pathname == null)
+        if (!_changed || _file == null)
             return;
-        File.WriteAllText(_pathname, TextParser.SaveIni(_dict));
+        _file.Save();
         _changed = false;
     }
 }
