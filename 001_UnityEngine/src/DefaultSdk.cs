@@ -14,7 +14,6 @@ public class DefaultSdk : MonoBehaviour
     string _toast;
     float _toast_end;
     string[] _dialog;
-    string _lang;
 
     /// <summary>
     /// The builder config from streamingAssetsPath/builder_config.json, or null without one.
@@ -101,7 +100,6 @@ public class DefaultSdk : MonoBehaviour
 
     public void SetKunlunLang(string lang)
     {
-        _lang = lang;
         Log.Logcat("DefaultSdk.SetKunlunLang, lang:{0}", lang);
     }
 

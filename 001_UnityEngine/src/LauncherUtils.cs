@@ -68,17 +68,10 @@ public static class ReflectionUtils
 /// </summary>
 public class RemoteIniFile
 {
-    string _pathname;
     Dictionary<string, string> _dict;
-
-    public string Pathname
-    {
-        get { return _pathname; }
-    }
 
     public void Load(string pathname, Dictionary<string, string> dict)
     {
-        _pathname = pathname;
         _dict = dict;
     }
 

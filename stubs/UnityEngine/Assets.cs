@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.dll): renderer, physics, audio, assets, Resources and WWW.
 // Unity is not rebuilt here. Nothing is drawn: cameras, materials, textures and meshes hold what is set
-// on them, Gizmos and Graphics record their calls, and physics hits nothing. Resources reads views in a
+// on them, Gizmos records its calls, and physics hits nothing. Resources reads views in a
 // plain text form (below), PNG images and text files; WWW makes real requests.
 using System;
 using System.Collections.Generic;
@@ -225,14 +225,12 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static readonly List<string> calls = new List<string>();
-        public static void Blit(Texture source, RenderTexture dest) { calls.Add(string.Format("Blit {0} {1}", source, dest)); }
+        public static void Blit(Texture source, RenderTexture dest) { }
     }
 
     public struct Ray
     {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Ray(Vector3 origin, Vector3 direction) { }
     }
 
     public struct RaycastHit
@@ -287,7 +285,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type type)
         {
             var file = Path.Combine(Application.dataPath, "Resources", path);

@@ -120,7 +120,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> _listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { _listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
         public void Invoke()
         {
             foreach (var call in _listeners.ToArray()) call();
@@ -132,10 +131,9 @@ namespace UnityEngine.UI
 {
     public class Text : MonoBehaviour
     {
-        static readonly HashSet<Font> _fonts = new HashSet<Font>();
         public string text { get; set; } = string.Empty;
-        /// <summary>Fonts whose glyph textures would be rebuilt; nothing is drawn here.</summary>
-        public static void RegisterFont(Font font) { if (font != null) _fonts.Add(font); }
+        /// <summary>Nothing is drawn here, so no glyph textures are built.</summary>
+        public static void RegisterFont(Font font) { }
         public static void HandleFontTextureRebuild() { }
     }
 
@@ -157,27 +155,13 @@ namespace UnityEngine.UI
 
     public abstract class HorizontalOrVerticalLayoutGroup : MonoBehaviour { }
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
-    /// <summary>Canvases rebuild through PerformUpdate: each frame by itself, or only when called once auto update is off.</summary>
+    /// <summary>Nothing is drawn here, so canvases have nothing to rebuild.</summary>
     public class CanvasUpdateRegistry
     {
-        static CanvasUpdateRegistry _instance;
-        public static CanvasUpdateRegistry instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    _instance = new CanvasUpdateRegistry();
-                    Canvas.willRenderCanvases += _instance.PerformUpdate;
-                }
-                return _instance;
-            }
-        }
-        public int update_frame { get; private set; } = -1;
-        public void DisableAutoUpdate() { Canvas.willRenderCanvases -= PerformUpdate; }
-        public void PerformUpdate() { update_frame = Time.frameCount; }
+        public static CanvasUpdateRegistry instance { get; } = new CanvasUpdateRegistry();
+        public void DisableAutoUpdate() { }
+        public void PerformUpdate() { }
     }
 }
 

@@ -154,7 +154,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Application.Report(Convert.ToString(message), string.Empty, LogType.Log); }
-        public static void LogWarning(object message) { Application.Report(Convert.ToString(message), string.Empty, LogType.Warning); }
         public static void LogError(object message) { Application.Report(Convert.ToString(message), string.Empty, LogType.Error); }
         public static void LogException(Exception exception)
         {

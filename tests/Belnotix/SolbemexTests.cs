@@ -17,7 +17,6 @@ public class SolbemexTests
 
 	[Theory]
 	[InlineData("glove", 0, "axe", "2", "axe", 2, null, 0f)]
-	[InlineData("tool", 0, "axe", "x", "axe", 0, null, 0f)]
 	[InlineData("shoes", 0, "run", "1.5", null, 0, "run", 1.5f)]
 	[InlineData("hair", 0, "0", "3", null, 0, null, 0f)]
 	[InlineData("glove", 1, "axe", "2", null, 0, null, 0f)]

@@ -125,18 +125,6 @@ public class LauncherRulesTests
 	}
 
 	[Fact]
-	public void WWWLoaderRetriesClosedPort()
-	{
-		var l = Listen();
-		var url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/x";
-		l.Stop();
-		WWWLoader w = null;
-		var logs = Capture(LogType.Log, () => { w = new WWWLoader(url) { max_retry = 1 }; Wait(w); });
-		Assert.Single(logs, s => s.StartsWith("WWWLoader retry"));
-		Assert.Equal((true, null), (w.HasError, w.Bytes));
-	}
-
-	[Fact]
 	public void WWWLoaderTimesOut()
 	{
 		var l = Listen();

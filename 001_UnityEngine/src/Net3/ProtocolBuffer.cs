@@ -558,6 +558,7 @@ public class TestProtocolBuffer{
                 Log.LogError("encode Array Msg = {0} Field Size = {1} too large then {2}", msg.getName(), size, required.Count);
                 size = required.Count;
             }
+            pack.Write7BitInt(size);
         }
         for (int i = 0; i < size; i++)
         {
