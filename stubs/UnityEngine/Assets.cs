@@ -257,7 +257,6 @@ namespace UnityEngine
     {
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(text); } }
     }
 
     /// <summary>No Unity asset bundle can be read here; one only holds the assets it is given.</summary>
@@ -359,7 +358,6 @@ namespace UnityEngine
         public bool isDone { get { return _task.IsCompleted; } }
         public string error { get { return isDone ? _task.Result.error : null; } }
         public byte[] bytes { get { return isDone && _task.Result.bytes != null ? _task.Result.bytes : new byte[0]; } }
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public AssetBundle assetBundle { get { return null; } }
         public void Dispose() { }
 
