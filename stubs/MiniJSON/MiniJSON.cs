@@ -1,8 +1,7 @@
-// Replacement for the MiniJSON class, outside code that no package registry serves: a small JSON
-// reader written from what the project's callers expect of it.
+// Replacement for the MiniJSON class, outside code that no package registry serves: System.Text.Json
+// reads the text, and this gives its values in the types that the project's callers expect.
 using System.Collections;
-using System.Globalization;
-using System.Text;
+using System.Text.Json;
 
 /// <summary>
 /// Objects decode to Hashtable, arrays to ArrayList, whole numbers that fit to int, other numbers to
@@ -10,159 +9,45 @@ using System.Text;
 /// </summary>
 public class MiniJSON
 {
-    readonly string _json;
-    int _at;
-
-    MiniJSON(string json)
-    {
-        _json = json;
-    }
-
     public static object JsonDecode(string json)
     {
         if (json == null)
             return null;
-        var parser = new MiniJSON(json);
         try
         {
-            var value = parser.ParseValue();
-            parser.SkipSpace();
-            return parser._at == json.Length ? value : null;
+            using (var doc = JsonDocument.Parse(json))
+                return ToObject(doc.RootElement);
         }
-        catch (System.FormatException)
-        {
-            return null;
-        }
-        catch (System.IndexOutOfRangeException)
+        catch (JsonException)
         {
             return null;
         }
     }
 
-    void SkipSpace()
+    static object ToObject(JsonElement e)
     {
-        while (_at < _json.Length && char.IsWhiteSpace(_json[_at]))
-            _at++;
-    }
-
-    void Expect(char c)
-    {
-        SkipSpace();
-        if (_json[_at] != c)
-            throw new System.FormatException("expected " + c + " at " + _at);
-        _at++;
-    }
-
-    object ParseValue()
-    {
-        SkipSpace();
-        char c = _json[_at];
-        if (c == '{')
-            return ParseObject();
-        if (c == '[')
-            return ParseArray();
-        if (c == '"')
-            return ParseString();
-        if (c == '-' || char.IsDigit(c))
-            return ParseNumber();
-        foreach (var word in new[] { "true", "false", "null" })
+        switch (e.ValueKind)
         {
-            if (string.CompareOrdinal(_json, _at, word, 0, word.Length) == 0)
-            {
-                _at += word.Length;
-                return word == "null" ? null : (object)(word == "true");
-            }
-        }
-        throw new System.FormatException("unexpected " + c + " at " + _at);
-    }
-
-    Hashtable ParseObject()
-    {
-        var table = new Hashtable();
-        Expect('{');
-        SkipSpace();
-        if (_json[_at] == '}')
-        {
-            _at++;
-            return table;
-        }
-        while (true)
-        {
-            SkipSpace();
-            var key = ParseString();
-            Expect(':');
-            table[key] = ParseValue();
-            SkipSpace();
-            if (_json[_at++] == '}')
+            case JsonValueKind.Object:
+                var table = new Hashtable();
+                foreach (var p in e.EnumerateObject())
+                    table[p.Name] = ToObject(p.Value);
                 return table;
-            if (_json[_at - 1] != ',')
-                throw new System.FormatException("expected , or } at " + _at);
-        }
-    }
-
-    ArrayList ParseArray()
-    {
-        var list = new ArrayList();
-        Expect('[');
-        SkipSpace();
-        if (_json[_at] == ']')
-        {
-            _at++;
-            return list;
-        }
-        while (true)
-        {
-            list.Add(ParseValue());
-            SkipSpace();
-            if (_json[_at++] == ']')
+            case JsonValueKind.Array:
+                var list = new ArrayList();
+                foreach (var item in e.EnumerateArray())
+                    list.Add(ToObject(item));
                 return list;
-            if (_json[_at - 1] != ',')
-                throw new System.FormatException("expected , or ] at " + _at);
+            case JsonValueKind.String:
+                return e.GetString();
+            case JsonValueKind.Number:
+                int whole;
+                return e.TryGetInt32(out whole) ? whole : (object)e.GetDouble();
+            case JsonValueKind.True:
+            case JsonValueKind.False:
+                return e.GetBoolean();
+            default:
+                return null;
         }
-    }
-
-    string ParseString()
-    {
-        if (_json[_at] != '"')
-            throw new System.FormatException("expected string at " + _at);
-        _at++;
-        var sb = new StringBuilder();
-        while (true)
-        {
-            char c = _json[_at++];
-            if (c == '"')
-                return sb.ToString();
-            if (c != '\\')
-            {
-                sb.Append(c);
-                continue;
-            }
-            c = _json[_at++];
-            switch (c)
-            {
-                case 'b': sb.Append('\b'); break;
-                case 'f': sb.Append('\f'); break;
-                case 'n': sb.Append('\n'); break;
-                case 'r': sb.Append('\r'); break;
-                case 't': sb.Append('\t'); break;
-                case 'u':
-                    sb.Append((char)int.Parse(_json.Substring(_at, 4), NumberStyles.HexNumber));
-                    _at += 4;
-                    break;
-                default: sb.Append(c); break;
-            }
-        }
-    }
-
-    object ParseNumber()
-    {
-        int start = _at;
-        while (_at < _json.Length && "+-.eE0123456789".IndexOf(_json[_at]) >= 0)
-            _at++;
-        var text = _json.Substring(start, _at - start);
-        int whole;
-        if (int.TryParse(text, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out whole))
-            return whole;
-        return double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
     }
 }
