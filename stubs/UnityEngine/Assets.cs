@@ -82,8 +82,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Matrix4x4> _matrices = new Dictionary<string, Matrix4x4>();
         readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
-        public Material(Shader shader) { this.shader = shader; }
-        public Shader shader { get; set; }
+        public Material(Shader shader) { }
         public void SetMatrix(string name, Matrix4x4 value) { _matrices[name] = value; }
         public Matrix4x4 GetMatrix(string name) { return _matrices.TryGetValue(name, out var m) ? m : Matrix4x4.identity; }
         public void SetTexture(string name, Texture value) { _textures[name] = value; }
@@ -105,48 +104,27 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
-            this.format = format;
         }
-        public int depth { get; }
-        public RenderTextureFormat format { get; }
         public bool isPowerOfTwo { get; set; }
     }
 
+    /// <summary>Nothing is rendered here, so a texture's pixels are always blank.</summary>
     public class Texture2D : Texture
     {
-        Color[] _pixels;
         public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
-            _pixels = new Color[width * height];
         }
 
-        /// <summary>Nothing is rendered here, so the pixels read from a render target are blank.</summary>
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-            for (int y = 0; y < (int)source.height && destY + y < height; y++)
-                for (int x = 0; x < (int)source.width && destX + x < width; x++)
-                    _pixels[(destY + y) * width + destX + x] = Color.clear;
-        }
+        public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
 
-        /// <summary>A real PNG: 8-bit RGBA rows, bottom row last as Unity stores them.</summary>
+        /// <summary>A real PNG of the blank 8-bit RGBA image: each row a filter byte, then its pixels.</summary>
         public byte[] EncodeToPNG()
         {
-            var raw = new MemoryStream();
-            for (int y = height - 1; y >= 0; y--)
-            {
-                raw.WriteByte(0);
-                for (int x = 0; x < width; x++)
-                {
-                    var c = _pixels[y * width + x];
-                    foreach (var v in new[] { c.r, c.g, c.b, c.a }) raw.WriteByte((byte)(Mathf.Clamp01(v) * 255));
-                }
-            }
             var idat = new MemoryStream();
-            using (var z = new ZLibStream(idat, CompressionLevel.Optimal, true)) raw.WriteTo(z);
+            using (var z = new ZLibStream(idat, CompressionLevel.Optimal, true)) z.Write(new byte[height * (1 + width * 4)]);
             var png = new MemoryStream();
             png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
             var ihdr = new byte[13];
@@ -259,18 +237,13 @@ namespace UnityEngine
         public string text { get; }
     }
 
-    /// <summary>No Unity asset bundle can be read here; one only holds the assets it is given.</summary>
+    /// <summary>No Unity asset bundle can be read here (WWW.assetBundle is null), so a bundle holds no assets.</summary>
     public class AssetBundle : Object
     {
-        readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
-        public Object mainAsset { get { return _assets.Values.FirstOrDefault(); } }
-        public Object LoadAsset(string name) { return _assets.TryGetValue(name, out var o) ? o : null; }
-        public Object[] LoadAllAssets() { return _assets.Values.ToArray(); }
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            if (unloadAllLoadedObjects) foreach (var o in _assets.Values) o._destroyed = true;
-            _assets.Clear();
-        }
+        public Object mainAsset { get { return null; } }
+        public Object LoadAsset(string name) { return null; }
+        public Object[] LoadAllAssets() { return new Object[0]; }
+        public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     /// <summary>
@@ -350,11 +323,9 @@ namespace UnityEngine
         public WWW(string url) : this(url, (WWWForm)null) { }
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             _task = Fetch(url, form);
         }
 
-        public string url { get; }
         public bool isDone { get { return _task.IsCompleted; } }
         public string error { get { return isDone ? _task.Result.error : null; } }
         public byte[] bytes { get { return isDone && _task.Result.bytes != null ? _task.Result.bytes : new byte[0]; } }
