@@ -3,9 +3,10 @@ using UnityEngine;
 public class BillboardBehaviour : MonoBehaviour
 {
     /// <summary>
-    /// Runs before culling and turns this transform toward Camera.current's position.
+    /// Runs for each camera that is about to render this object, and turns this transform toward
+    /// Camera.current's position.
     /// </summary>
-    void OnPreCull()
+    void OnWillRenderObject()
     {
         var trans = this.transform;
         var cam = Camera.current;

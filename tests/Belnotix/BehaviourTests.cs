@@ -37,7 +37,7 @@ public class BehaviourTests
 		cam.transform.position = new Vector3(3, 4, 0);
 		var bb = new GameObject("bb").AddComponent<BillboardBehaviour>();
 		Camera.current = cam;
-		bb.SendMessage("OnPreCull");
+		bb.SendMessage("OnWillRenderObject");
 		Camera.current = null;
 		Assert.Equal(new Vector3(0.6f, 0.8f, 0), bb.transform.forward);
 	}

@@ -56,6 +56,11 @@ public class SolbemexTests
 		Assert.Same(built, item.GetOrCreateMesh());
 		Assert.Equal(("ItemInfo.GetOrCreateMesh it", false, 2), (built.name, built.isReadable, built.boneWeights[0].boneIndex0));
 		Assert.Equal(mesh.vertices, built.vertices);
+		// saved and loaded: only the public fields come back
+		var loaded = new MeshEx();
+		foreach (var f in typeof(MeshEx).GetFields()) f.SetValue(loaded, f.GetValue(ex));
+		var reloaded = new ItemInfo { name = "it", has_mesh2 = true, mesh2 = loaded }.GetOrCreateMesh();
+		Assert.Equal((2, 1f), (reloaded.boneWeights[0].boneIndex0, reloaded.boneWeights[0].weight0));
 		item.OnRelease();
 		Assert.True(built == null);
 	}

@@ -53,9 +53,21 @@ namespace solbemex
             ex.normals = mesh.normals;
             ex.uv = mesh.uv;
             ex.colors = mesh.colors;
-            // Weights go straight into the converted cache, so boneWeights2 stays null on copies
-            // made here.
+            // Weights go straight into the converted cache, and as float weights into boneWeights2,
+            // which is what is saved.
             ex._bone_weights = mesh.boneWeights;
+            ex.use_float_weight = true;
+            ex.boneWeights2 = System.Array.ConvertAll(ex._bone_weights, w => new BoneWeightEx
+            {
+                boneIndex0 = (byte)w.boneIndex0,
+                boneIndex1 = (byte)w.boneIndex1,
+                boneIndex2 = (byte)w.boneIndex2,
+                boneIndex3 = (byte)w.boneIndex3,
+                fweight0 = w.weight0,
+                fweight1 = w.weight1,
+                fweight2 = w.weight2,
+                fweight3 = w.weight3,
+            });
             ex.triangles = mesh.triangles;
 
             return ex;
