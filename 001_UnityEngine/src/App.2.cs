@@ -420,7 +420,7 @@ public class GameLoaderControl
         int btn_height = GUIScale.Scale(50);
         int btn_gap = GUIScale.Scale(10);
         var btn_add = btn_height + btn_gap;
-        var btn_list_rc = new Rect(0, 0, btn_width, btn_add * length);
+        var btn_list_rc = new Rect(0, 0, btn_width, btn_add * Math.Min(length, 10));
         btn_list_rc.x = (Screen.width - btn_list_rc.width) / 2;
         btn_list_rc.y = (Screen.height - btn_list_rc.height) / 2;
 
@@ -452,14 +452,14 @@ public class GameLoaderControl
                     if (i == 8)
                     {
                         rc1.x += btn_width + 20;
+                        rc1.y = btn_list_rc.y;
                     }
 
                     if (i == 18)
                     {
                         rc1.x += btn_width + 20;
+                        rc1.y = btn_list_rc.y;
                     }
-
-                    rc1.y -= btn_add * (i - 7);
                 }
             }
 
@@ -815,6 +815,7 @@ public class GameLoaderControl
 
             if (loader.HasError)
             {
+                LoadPlatformConfigError = loader.Error;
                 SetErrorMsg(loader, null);
                 yield break;
             }

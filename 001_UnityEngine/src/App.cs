@@ -472,7 +472,7 @@ public static class AppLoader
         {
             _simple_alert = new ErrorMsgPanel();
         }
-        _simple_alert.SetErrorMsg(App.DefaultErrorMessage, callback);
+        _simple_alert.SetErrorMsg(string.IsNullOrEmpty(error) ? App.DefaultErrorMessage : error, callback);
         if (!_simple_alert.IsShow) _simple_alert.Show();
     }
 }

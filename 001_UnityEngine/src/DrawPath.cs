@@ -22,9 +22,9 @@ internal class DrawPath : MonoBehaviour
 				_pos_arr = BuildPosArr(pos_arr);
 				if (_pos_arr == null)
 				{
-					// Clearing the string stops a bad input from being reparsed and relogged on
-					// every gizmo draw.
-					pos_arr = null;
+					// No points until the next inspector edit, so a bad input is not reparsed and
+					// relogged on every gizmo draw.
+					_pos_arr = new Vector3[0];
 				}
 			}
 			if (_pos_arr != null)

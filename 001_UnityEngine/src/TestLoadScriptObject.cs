@@ -37,6 +37,8 @@ public class TestLoadScriptObject : MonoBehaviour
         {
             Log.LogError(_www.assetBundle.LoadAllAssets().Length+"~~");
         }
+        _www.assetBundle.Unload(true);
+        _www.Dispose();
         
 
    

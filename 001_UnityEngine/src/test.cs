@@ -73,6 +73,7 @@ public class test : MonoBehaviour
             png.Apply();
             RenderTexture.active = null;
             File.WriteAllBytes(Application.streamingAssetsPath + "/11.png",png.EncodeToPNG());
+            Destroy(png);
         }
 	}
     /// <summary>

@@ -62,19 +62,27 @@ namespace UnityEngine
     public static class GUI
     {
         static List<string> _drawing = new List<string>();
+        static List<Rect> _drawing_buttons = new List<Rect>();
         static string _pending_click;
 
         public static GUISkin skin { get; set; }
         /// <summary>What the last OnGUI drew, in order: "label: T", "button: T", "toggle [x]: T".</summary>
         public static IList<string> shown { get; private set; } = new List<string>();
+        /// <summary>Where the last OnGUI drew its buttons, in order.</summary>
+        public static IList<Rect> button_rects { get; private set; } = new List<Rect>();
 
         /// <summary>The Button or Toggle showing this text answers it on the next OnGUI.</summary>
         public static void Click(string text) { _pending_click = text; }
 
-        internal static void BeginFrame() { _drawing = new List<string>(); }
+        internal static void BeginFrame()
+        {
+            _drawing = new List<string>();
+            _drawing_buttons = new List<Rect>();
+        }
         internal static void EndFrame()
         {
             shown = _drawing;
+            button_rects = _drawing_buttons;
             _pending_click = null;
         }
 
@@ -90,6 +98,7 @@ namespace UnityEngine
         public static bool Button(Rect position, string text)
         {
             _drawing.Add("button: " + text);
+            _drawing_buttons.Add(position);
             return Clicked(text);
         }
         public static bool Toggle(Rect position, bool value, string text)

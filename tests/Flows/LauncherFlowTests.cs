@@ -31,10 +31,13 @@ public class LauncherFlowTests : Flow
 	[Fact]
 	public void PlatformListSelectsLanguageAndPlatform()
 	{
-		Setup("[" + Platform("Server A") + "," + Platform("Server B") + "]", "dll=1");
+		// 14 servers take two columns, every button on screen
+		Setup("[" + string.Join(",", "ABCDEFGHIJKLMN".Select(c => Platform("Server " + c))) + "]", "dll=1");
 		Launch();
 		RunUntil(() => Shows("button: Server B"));
-		Assert.Contains("button: Server A", GUI.shown);
+		Assert.Contains("button: Server N", GUI.shown);
+		Assert.Equal(14, GUI.button_rects.Distinct().Count());
+		Assert.All(GUI.button_rects, r => Assert.True(r.y >= 0 && r.y + r.height <= Screen.height, r.ToString()));
 		Assert.Contains("toggle [x]: 简体", GUI.shown);
 		foreach (var t in new[] { "繁体", "英语", "越南语", "泰语", "印尼语" })
 			Assert.Contains("toggle [ ]: " + t, GUI.shown);

@@ -103,7 +103,7 @@ public class LauncherSceneTests
 			bad.pos_arr = "1,x";
 			bad.SendMessage("OnDrawGizmos");
 			bad.SendMessage("OnDrawGizmos");
-			Assert.Null(bad.pos_arr);
+			Assert.Equal("1,x", bad.pos_arr);
 		}
 		finally { Application.logMessageReceived -= cb; }
 		Assert.Single(errors);

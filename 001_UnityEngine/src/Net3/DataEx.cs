@@ -124,6 +124,11 @@ public class BinaryWriterEx : BinaryWriter{
         /// </summary>
         public void Write7BitInt64(Int64 num)
         {
+            // 72057594037927935 is 2^56-1; ~num of a negative must fit in the same 56 bits.
+            if (num > 72057594037927935 || num < -72057594037927936)
+            {
+                throw new System.Exception("7bitint64 max:72057594037927935, num too large:"+num);
+            }
             byte signbit = 0x80;
             if(num<0)
             {

@@ -221,7 +221,7 @@ public class TestProtocolBuffer{
                 pack.Write(bool.Parse(strvalue));
                 break;
             case PB_FieldType.type_int8:
-                pack.Write(char.Parse(strvalue));
+                pack.Write((char)int.Parse(strvalue));
                 break;
             case PB_FieldType.type_uint8:
                 pack.Write(byte.Parse(strvalue));
@@ -404,9 +404,8 @@ public class TestProtocolBuffer{
                 if (!long.TryParse(field2.Key.ToString(), out k))
                 {
                     Log.LogError("depth={0}, msg={1}, keyname={2}, field is inthash, but found a key={3} not int", depth, field.m_msg.getName(), keyname, field2.Key);
-                    // Returns mid-hash, so the packet is left with fewer entries than its written
-                    // count.
-                    return;
+                    // The count is already written, so the encode cannot go on without this entry.
+                    throw new InvalidDataException("int hash key not int: " + field2.Key);
                 }
                 pack.Write7BitInt64(k);
             }
