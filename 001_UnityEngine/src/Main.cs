@@ -59,6 +59,7 @@ class Main : MonoBehaviour
         if (DisableUpdate) return;
 
         App.FireLateUpdate();
+        App.FireLateUpdate2();
     }
 
     void OnGUI()

@@ -21,6 +21,13 @@ public class LauncherFlowTests : Flow
 		Assert.Contains(Object.FindObjectsOfType<UnityEngine.UI.RawImage>(), r => r.texture != null);
 		RunUntil(() => Logged(BaseRuns));
 		Assert.Contains("label: 正在启动游戏...\n" + LocalLang.txt_health_game, GUI.shown);
+		// canvases rebuild once a frame, between LateUpdateEvent2 and LateUpdateEvent3
+		int late = 0;
+		Action count = () => late++;
+		App.LateUpdateEvent3 += count;
+		Frames(2);
+		App.LateUpdateEvent3 -= count;
+		Assert.Equal(2, late);
 		Assert.Contains("_EnterPlatform", log);
 		Assert.False(Saw("button:"));
 		var logs = Directory.GetFiles(In("logs"), "log_*.txt");

@@ -25,7 +25,7 @@ public class Net3Tests
 			+ "{\"m_name\":\"Pair\",\"m_id\":7104,\"m_array\":1,\"m_fields\":[[1,\"key\",0,0,0,7],[2,\"n\",0,0,0,4]]},"
 			+ "{\"m_name\":\"Base\",\"m_id\":7102,\"m_fields\":[[1,\"b\",0,0,0,7]]},"
 			+ "{\"m_name\":\"Full\",\"m_id\":7103,\"m_parent\":7102,\"m_fields\":[[1,\"req\",0,0,0,5],[2,\"miss\",1,0,0,4],[3,\"opt\",1,0,0,7],"
-			+ opts + ",[4,\"arr\",0,3,0,4],[5,\"ih\",0,1,0,7],[6,\"sh\",0,2,0,17],[7,\"ha\",0,2,3,4],[8,\"ah\",0,3,1,16],[9,\"u\",0,0,0,9,7101],[10,\"t\",0,0,0,0],[11,\"pair\",0,0,0,9,7104],[12,\"few\",0,0,0,9,7104],[13,\"i8\",0,0,0,1]]}]}]}");
+			+ opts + ",[4,\"arr\",0,3,0,4],[5,\"ih\",0,1,0,7],[6,\"sh\",0,2,0,17],[7,\"ha\",0,2,3,4],[8,\"ah\",0,3,1,16],[9,\"u\",0,0,0,9,7101],[10,\"t\",0,0,0,0],[11,\"pair\",0,0,0,9,7104],[12,\"few\",0,0,0,9,7104],[13,\"i8\",0,0,0,1],[14,\"n8\",0,0,0,1],[15,\"f00\",0,0,0,6]]}]}]}");
 		var pb = TestProtocolBuffer.instance();
 		var msg = pb.getMessageByName("lt.Full");
 		var ht = new Hashtable
@@ -34,7 +34,7 @@ public class Net3Tests
 			{ "ih", new Hashtable { { 5L, "x" }, { -7L, "y" } } }, { "sh", new Hashtable { { "k", 1.5 } } },
 			{ "ha", new Hashtable { { "a", new ArrayList { 1, 2 } }, { "e", new ArrayList() } } },
 			{ "ah", new ArrayList { new Hashtable { { 3L, 0.25f } } } }, { "u", new Hashtable { { "v", -9 } } }, { "t", true },
-			{ "pair", new ArrayList { "key", 9 } }, { "few", new ArrayList { "k" } }, { "i8", 200 },
+			{ "pair", new ArrayList { "key", 9 } }, { "few", new ArrayList { "k" } }, { "i8", 200 }, { "n8", -1 }, { "f00", 2.1f },
 		};
 		var ms = new MemoryStream();
 		pb.encode(msg, ht, new BinaryWriterEx(ms, Encoding.UTF8));

@@ -240,7 +240,7 @@ public class TestProtocolBuffer{
             case PB_FieldType.type_float00:
                 // Stores the value times 100 as an integer, so 1.234 is sent as 123 and decodes as
                 // 1.23.
-                pack.Write7BitInt64((long)(float.Parse(strvalue)*100));
+                pack.Write7BitInt64((long)(decimal.Parse(strvalue, System.Globalization.NumberStyles.Float)*100));
                 break;
             case PB_FieldType.type_string:
                 pack.Write(strvalue);
@@ -288,7 +288,7 @@ public class TestProtocolBuffer{
             case PB_FieldType.type_bool:
                 return pack.ReadBoolean();
             case PB_FieldType.type_int8:
-                return (int)pack.ReadChar();
+                return (int)(short)pack.ReadChar();
             case PB_FieldType.type_uint8:
                 return (int)pack.ReadByte();
             case PB_FieldType.type_uint:
